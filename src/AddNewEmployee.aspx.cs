@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using System.Web;
 using System.Linq.Expressions;
@@ -23,6 +24,42 @@ using DevExpress.XtraPrinting;
 public partial class AddNewEmployee : BasePageExtended
 {
     public EmployeeAggregateDto EmployeeAggregate { get; set; }
+
+    protected string idEmployee;
+    protected DataTable dtSkills;
+    protected DataTable dtOperationalRequirements;
+
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        idEmployee = Request.QueryString["idEmployee"];
+        EmployeeAggregate = DbMethods.GetEmployeeAggregate(idEmployee);
+
+        if (!IsPostBack)
+        {
+            ASPxComboBoxContracts.DataSource = DbMethods.GetContracts();
+            ASPxComboBoxContracts.DataBind();
+            ASPxComboBoxSkills.DataSource = DbMethods.GetSkills();
+            ASPxComboBoxSkills.DataBind();
+            ASPxComboBoxOpReq.DataSource = DbMethods.GetOperationalSkills();
+            ASPxComboBoxOpReq.DataBind();
+        }
+
+        // The grids keep no data between requests, so they are bound on every one.
+        BindContracts();
+        dtSkills = DbMethods.GetEmployeeSkills(idEmployee);
+        ASPxGridViewSkills.DataSource = dtSkills;
+        ASPxGridViewSkills.DataBind();
+        dtOperationalRequirements = DbMethods.GetEmployeeOperationalSkills(idEmployee);
+        ASPxGridViewOpReq.DataSource = dtOperationalRequirements;
+        ASPxGridViewOpReq.DataBind();
+    }
+
+    protected void BindContracts()
+    {
+        ASPxGridViewContract.DataSource = EmployeeAggregate.EmployeeContractList;
+        ASPxGridViewContract.KeyFieldName = "IdEmployeeContract";
+        ASPxGridViewContract.DataBind();
+    }
 
     protected void ASPxButtonUpdateContract_Click(object sender, EventArgs e)
     {
