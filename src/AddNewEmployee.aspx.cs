@@ -331,7 +331,7 @@ public partial class AddNewEmployee : BasePageExtended
         }
         catch (Exception ex)
         {
-            time.track.utils.Shared.Log.Error("Error delete op req! ", ex);
+            time.track.utils.Shared.Log.Error("Error delete skills! ", ex);
         }
     }
 
