@@ -30,6 +30,7 @@ public class PageTests : IClassFixture<Site>
     public void PageShowsContractsAndCatalogues()
     {
         var page = site.Get();
+        Assert.Contains("<meta charset=\"utf-8\"", page);
         Assert.Contains($"value=\"{First}\"", Site.Grid(page, "ASPxGridViewContract"));
         Assert.Contains($"value=\"{Second}\"", Site.Grid(page, "ASPxGridViewContract"));
         foreach (var name in new[] { "Sem termo", "Termo certo", "Primeiros socorros", "Soldadura", "Empilhador", "Trabalho em altura" })
