@@ -8,5 +8,5 @@ dotnet build src
 trap 'kill $(jobs -p) 2>/dev/null' EXIT
 trap exit INT TERM
 fastcgi-mono-server4 /applications=/:"$PWD/src" /socket=tcp:127.0.0.1:9000 &
-nginx -p "$PWD/" -c deploy/nginx.conf &
+/usr/sbin/nginx -p "$PWD/" -c deploy/nginx.conf &
 wait -n
