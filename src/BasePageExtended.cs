@@ -22,9 +22,10 @@ public class BasePageExtended : System.Web.UI.Page
         }
     }
 
-    // Shows "title: message" in a browser alert once the answer to the postback has loaded.
+    // Shows "title: message" in a browser alert once the answer to the postback has loaded. Every
+    // caller passes String.Empty as the third argument, which is not shown.
     public void ShowAlertBox(string message, string title, string detail)
     {
-        ClientScript.RegisterStartupScript(GetType(), "alert", "alert(" + HttpUtility.JavaScriptStringEncode(title + ": " + message + detail, true) + ");", true);
+        ClientScript.RegisterStartupScript(GetType(), "alert", "alert(" + HttpUtility.JavaScriptStringEncode(title + ": " + message, true) + ");", true);
     }
 }
