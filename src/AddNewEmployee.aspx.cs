@@ -125,7 +125,7 @@ public partial class AddNewEmployee : BasePageExtended
     {
         try
         {
-            List<object> selectedValues = ASPxGridViewContract.GetSelectedFieldValues("idEmployeeContract");
+            List<object> selectedValues = ASPxGridViewContract.GetSelectedFieldValues("IdEmployeeContract");
 
             if (selectedValues.Count == 0)
             {

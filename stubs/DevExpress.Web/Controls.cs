@@ -29,11 +29,12 @@ namespace DevExpress.Web
             rows = data == null ? new List<object>() : data.Cast<object>().ToList();
         }
 
+        // A field is found by its exact name; a name that no field has gives null.
         public List<object> GetSelectedFieldValues(string fieldName)
         {
             var selected = Page.Request.Form.GetValues(UniqueID) ?? new string[0];
             return rows.Where(row => selected.Contains(Convert.ToString(DataBinder.GetPropertyValue(row, KeyFieldName))))
-                .Select(row => DataBinder.GetPropertyValue(row, fieldName)).ToList();
+                .Select(row => TypeDescriptor.GetProperties(row).Find(fieldName, false)?.GetValue(row)).ToList();
         }
 
         protected override void Render(HtmlTextWriter writer)
