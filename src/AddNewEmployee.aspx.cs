@@ -430,13 +430,13 @@ public partial class AddNewEmployee : BasePageExtended
             string fieldFR = String.Format(Shared.Rm_GetString("EmployeeUpdateOpSkills", "FR") + " " + changeFR, EmployeeDetails.User.Username);
             string fieldES = String.Format(Shared.Rm_GetString("EmployeeUpdateOpSkills", "ES") + " " + changeES, EmployeeDetails.User.Username);
 
-            // Here the audit entry is written before the row is saved, unlike the competence
-            // update, which saves first. A failed save still leaves this audit entry behind.
+            // The id comes from the single selected row. The earlier checks guarantee exactly one.
+            // The row is saved before the audit entry is written, as in the competence update, so
+            // a failed save leaves no audit entry behind.
+            DbMethods.updateEmployeeOperationalSkills(id, idEmployee, ASPxComboBoxOpReq.SelectedItem.Value.ToString(), ASPxDateEditExpDateOp.Date);
             Core.addSystemAudit("4a6e396f-1d89-4f5d-b315-097aa408b857",
                 fieldPT, fieldEN, fieldFR, fieldES,
                 EmployeeDetails.User.IdUsers.ToString(), "Portal");
-            // The id comes from the single selected row. The earlier checks guarantee exactly one.
-            DbMethods.updateEmployeeOperationalSkills(id, idEmployee, ASPxComboBoxOpReq.SelectedItem.Value.ToString(), ASPxDateEditExpDateOp.Date);
 
             ShowAlertBox(String.Format(Resx.UpdatedSuccessfullyPersonalized, Resx.OperationalSkills), "Success", String.Empty);
 
