@@ -175,13 +175,12 @@ public partial class AddNewEmployee : BasePageExtended
 
             ShowAlertBox(String.Format(Resx.AddedSuccessfulyPersonalized, Resx.Competencies), "Success", String.Empty);
 
-            // The skill name and date are joined onto the resource text before String.Format runs,
-            // so the username fills the template's {0}. A brace in the appended text would make
-            // String.Format throw, and the catch below would log it.
-            string fieldPT = String.Format(Shared.Rm_GetString("EmployeeNewSkills", "PT") + " " + ASPxComboBoxSkills.SelectedItem.Text + " ; " + ASPxDateEditExpDate2.Text, EmployeeDetails.User.Username);
-            string fieldEN = String.Format(Shared.Rm_GetString("EmployeeNewSkills", "EN") + " " + ASPxComboBoxSkills.SelectedItem.Text + " ; " + ASPxDateEditExpDate2.Text, EmployeeDetails.User.Username);
-            string fieldFR = String.Format(Shared.Rm_GetString("EmployeeNewSkills", "FR") + " " + ASPxComboBoxSkills.SelectedItem.Text + " ; " + ASPxDateEditExpDate2.Text, EmployeeDetails.User.Username);
-            string fieldES = String.Format(Shared.Rm_GetString("EmployeeNewSkills", "ES") + " " + ASPxComboBoxSkills.SelectedItem.Text + " ; " + ASPxDateEditExpDate2.Text, EmployeeDetails.User.Username);
+            // The username fills the template's {0}; the skill name and date are appended after
+            // String.Format, so a brace in them is kept as text.
+            string fieldPT = String.Format(Shared.Rm_GetString("EmployeeNewSkills", "PT"), EmployeeDetails.User.Username) + " " + ASPxComboBoxSkills.SelectedItem.Text + " ; " + ASPxDateEditExpDate2.Text;
+            string fieldEN = String.Format(Shared.Rm_GetString("EmployeeNewSkills", "EN"), EmployeeDetails.User.Username) + " " + ASPxComboBoxSkills.SelectedItem.Text + " ; " + ASPxDateEditExpDate2.Text;
+            string fieldFR = String.Format(Shared.Rm_GetString("EmployeeNewSkills", "FR"), EmployeeDetails.User.Username) + " " + ASPxComboBoxSkills.SelectedItem.Text + " ; " + ASPxDateEditExpDate2.Text;
+            string fieldES = String.Format(Shared.Rm_GetString("EmployeeNewSkills", "ES"), EmployeeDetails.User.Username) + " " + ASPxComboBoxSkills.SelectedItem.Text + " ; " + ASPxDateEditExpDate2.Text;
 
             // Add-competence and add-operational-skill audits both use this same event id; the
             // text in the four languages tells them apart.
@@ -267,10 +266,10 @@ public partial class AddNewEmployee : BasePageExtended
 
             // If neither field differs, the change text stays empty, and the audit still gets the
             // bare resource text with the username.
-            string fieldPT = String.Format(Shared.Rm_GetString("EmployeeUpdateSkills", "PT") + " " + changePT, EmployeeDetails.User.Username);
-            string fieldEN = String.Format(Shared.Rm_GetString("EmployeeUpdateSkills", "EN") + " " + changeEN, EmployeeDetails.User.Username);
-            string fieldFR = String.Format(Shared.Rm_GetString("EmployeeUpdateSkills", "FR") + " " + changeFR, EmployeeDetails.User.Username);
-            string fieldES = String.Format(Shared.Rm_GetString("EmployeeUpdateSkills", "ES") + " " + changeES, EmployeeDetails.User.Username);
+            string fieldPT = String.Format(Shared.Rm_GetString("EmployeeUpdateSkills", "PT"), EmployeeDetails.User.Username) + " " + changePT;
+            string fieldEN = String.Format(Shared.Rm_GetString("EmployeeUpdateSkills", "EN"), EmployeeDetails.User.Username) + " " + changeEN;
+            string fieldFR = String.Format(Shared.Rm_GetString("EmployeeUpdateSkills", "FR"), EmployeeDetails.User.Username) + " " + changeFR;
+            string fieldES = String.Format(Shared.Rm_GetString("EmployeeUpdateSkills", "ES"), EmployeeDetails.User.Username) + " " + changeES;
 
             // Every competence or operational-skill update audits under this id.
             Core.addSystemAudit("4a6e396f-1d89-4f5d-b315-097aa408b857",
@@ -312,10 +311,10 @@ public partial class AddNewEmployee : BasePageExtended
 
             foreach (var skillName in skillSelectedValues)
             {
-                string fieldPT = String.Format(Shared.Rm_GetString("EmployeeDeleteSkills", "PT") + " " + skillName.ToString(), EmployeeDetails.User.Username);
-                string fieldEN = String.Format(Shared.Rm_GetString("EmployeeDeleteSkills", "EN") + " " + skillName.ToString(), EmployeeDetails.User.Username);
-                string fieldFR = String.Format(Shared.Rm_GetString("EmployeeDeleteSkills", "FR") + " " + skillName.ToString(), EmployeeDetails.User.Username);
-                string fieldES = String.Format(Shared.Rm_GetString("EmployeeDeleteSkills", "ES") + " " + skillName.ToString(), EmployeeDetails.User.Username);
+                string fieldPT = String.Format(Shared.Rm_GetString("EmployeeDeleteSkills", "PT"), EmployeeDetails.User.Username) + " " + skillName.ToString();
+                string fieldEN = String.Format(Shared.Rm_GetString("EmployeeDeleteSkills", "EN"), EmployeeDetails.User.Username) + " " + skillName.ToString();
+                string fieldFR = String.Format(Shared.Rm_GetString("EmployeeDeleteSkills", "FR"), EmployeeDetails.User.Username) + " " + skillName.ToString();
+                string fieldES = String.Format(Shared.Rm_GetString("EmployeeDeleteSkills", "ES"), EmployeeDetails.User.Username) + " " + skillName.ToString();
 
                 // This writes one audit entry per selected name. Names and ids come from the same
                 // grid selection, so each deleted row gets its own entry.
@@ -350,10 +349,10 @@ public partial class AddNewEmployee : BasePageExtended
 
             ShowAlertBox(String.Format(Resx.AddedSuccessfulyPersonalized, Resx.OperationalSkills), "Success", String.Empty);
 
-            string fieldPT = String.Format(Shared.Rm_GetString("EmployeeNewOpSkills", "PT") + " " + ASPxComboBoxOpReq.SelectedItem.Text + " ; " + ASPxDateEditExpDateOp.Text, EmployeeDetails.User.Username);
-            string fieldEN = String.Format(Shared.Rm_GetString("EmployeeNewOpSkills", "EN") + " " + ASPxComboBoxOpReq.SelectedItem.Text + " ; " + ASPxDateEditExpDateOp.Text, EmployeeDetails.User.Username);
-            string fieldFR = String.Format(Shared.Rm_GetString("EmployeeNewOpSkills", "FR") + " " + ASPxComboBoxOpReq.SelectedItem.Text + " ; " + ASPxDateEditExpDateOp.Text, EmployeeDetails.User.Username);
-            string fieldES = String.Format(Shared.Rm_GetString("EmployeeNewOpSkills", "ES") + " " + ASPxComboBoxOpReq.SelectedItem.Text + " ; " + ASPxDateEditExpDateOp.Text, EmployeeDetails.User.Username);
+            string fieldPT = String.Format(Shared.Rm_GetString("EmployeeNewOpSkills", "PT"), EmployeeDetails.User.Username) + " " + ASPxComboBoxOpReq.SelectedItem.Text + " ; " + ASPxDateEditExpDateOp.Text;
+            string fieldEN = String.Format(Shared.Rm_GetString("EmployeeNewOpSkills", "EN"), EmployeeDetails.User.Username) + " " + ASPxComboBoxOpReq.SelectedItem.Text + " ; " + ASPxDateEditExpDateOp.Text;
+            string fieldFR = String.Format(Shared.Rm_GetString("EmployeeNewOpSkills", "FR"), EmployeeDetails.User.Username) + " " + ASPxComboBoxOpReq.SelectedItem.Text + " ; " + ASPxDateEditExpDateOp.Text;
+            string fieldES = String.Format(Shared.Rm_GetString("EmployeeNewOpSkills", "ES"), EmployeeDetails.User.Username) + " " + ASPxComboBoxOpReq.SelectedItem.Text + " ; " + ASPxDateEditExpDateOp.Text;
 
             // This shares the event id with competence additions.
             Core.addSystemAudit("4a6e396f-1d89-4f5d-b315-097aa408b855",
@@ -425,10 +424,10 @@ public partial class AddNewEmployee : BasePageExtended
                 changeES += String.Format(Shared.Rm_GetString("ChangedField", "ES"), Shared.Rm_GetString("ExpirationDate", "ES"), splitDate[0], ASPxDateEditExpDateOp.Text);
             }
 
-            string fieldPT = String.Format(Shared.Rm_GetString("EmployeeUpdateOpSkills", "PT") + " " + changePT, EmployeeDetails.User.Username);
-            string fieldEN = String.Format(Shared.Rm_GetString("EmployeeUpdateOpSkills", "EN") + " " + changeEN, EmployeeDetails.User.Username);
-            string fieldFR = String.Format(Shared.Rm_GetString("EmployeeUpdateOpSkills", "FR") + " " + changeFR, EmployeeDetails.User.Username);
-            string fieldES = String.Format(Shared.Rm_GetString("EmployeeUpdateOpSkills", "ES") + " " + changeES, EmployeeDetails.User.Username);
+            string fieldPT = String.Format(Shared.Rm_GetString("EmployeeUpdateOpSkills", "PT"), EmployeeDetails.User.Username) + " " + changePT;
+            string fieldEN = String.Format(Shared.Rm_GetString("EmployeeUpdateOpSkills", "EN"), EmployeeDetails.User.Username) + " " + changeEN;
+            string fieldFR = String.Format(Shared.Rm_GetString("EmployeeUpdateOpSkills", "FR"), EmployeeDetails.User.Username) + " " + changeFR;
+            string fieldES = String.Format(Shared.Rm_GetString("EmployeeUpdateOpSkills", "ES"), EmployeeDetails.User.Username) + " " + changeES;
 
             // The id comes from the single selected row. The earlier checks guarantee exactly one.
             // The row is saved before the audit entry is written, as in the competence update, so
@@ -473,10 +472,10 @@ public partial class AddNewEmployee : BasePageExtended
 
             foreach (var opName in opRSelectedValues)
             {
-                string fieldPT = String.Format(Shared.Rm_GetString("EmployeeDeleteOpSkills", "PT") + " " + opName.ToString(), EmployeeDetails.User.Username);
-                string fieldEN = String.Format(Shared.Rm_GetString("EmployeeDeleteOpSkills", "EN") + " " + opName.ToString(), EmployeeDetails.User.Username);
-                string fieldFR = String.Format(Shared.Rm_GetString("EmployeeDeleteOpSkills", "FR") + " " + opName.ToString(), EmployeeDetails.User.Username);
-                string fieldES = String.Format(Shared.Rm_GetString("EmployeeDeleteOpSkills", "ES") + " " + opName.ToString(), EmployeeDetails.User.Username);
+                string fieldPT = String.Format(Shared.Rm_GetString("EmployeeDeleteOpSkills", "PT"), EmployeeDetails.User.Username) + " " + opName.ToString();
+                string fieldEN = String.Format(Shared.Rm_GetString("EmployeeDeleteOpSkills", "EN"), EmployeeDetails.User.Username) + " " + opName.ToString();
+                string fieldFR = String.Format(Shared.Rm_GetString("EmployeeDeleteOpSkills", "FR"), EmployeeDetails.User.Username) + " " + opName.ToString();
+                string fieldES = String.Format(Shared.Rm_GetString("EmployeeDeleteOpSkills", "ES"), EmployeeDetails.User.Username) + " " + opName.ToString();
 
                 // This writes one delete audit per selected operational-skill name, under the same
                 // id as competence deletes.
