@@ -30,11 +30,16 @@ namespace DevExpress.Web
         }
 
         // A field is found by its exact name; a name that no field has gives null.
+        private static object FieldValue(object row, string fieldName)
+        {
+            return TypeDescriptor.GetProperties(row).Find(fieldName, false)?.GetValue(row);
+        }
+
         public List<object> GetSelectedFieldValues(string fieldName)
         {
             var selected = Page.Request.Form.GetValues(UniqueID) ?? new string[0];
-            return rows.Where(row => selected.Contains(Convert.ToString(DataBinder.GetPropertyValue(row, KeyFieldName))))
-                .Select(row => TypeDescriptor.GetProperties(row).Find(fieldName, false)?.GetValue(row)).ToList();
+            return rows.Where(row => selected.Contains(Convert.ToString(FieldValue(row, KeyFieldName))))
+                .Select(row => FieldValue(row, fieldName)).ToList();
         }
 
         protected override void Render(HtmlTextWriter writer)
@@ -48,7 +53,7 @@ namespace DevExpress.Web
                     writer.Write("<tr><th></th><th>{0}</th></tr>", String.Join("</th><th>", fields.Select(field => HttpUtility.HtmlEncode(field.Name))));
                 }
                 writer.Write("<tr><td><input type=\"checkbox\" name=\"{0}\" value=\"{1}\" /></td><td>{2}</td></tr>", UniqueID,
-                    HttpUtility.HtmlAttributeEncode(Convert.ToString(DataBinder.GetPropertyValue(row, KeyFieldName))),
+                    HttpUtility.HtmlAttributeEncode(Convert.ToString(FieldValue(row, KeyFieldName))),
                     String.Join("</td><td>", fields.Select(field => HttpUtility.HtmlEncode(Convert.ToString(field.GetValue(row))))));
             }
             writer.Write("</table>");
